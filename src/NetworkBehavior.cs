@@ -1,0 +1,4 @@
+using Mirror;
+using UnityEngine;
+
+public class NetworkBehavior { }
