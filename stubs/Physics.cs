@@ -92,12 +92,13 @@ public static class Physics2D
             body.transform.position = body.transform.position + (Vector3)(body.velocity * Time.deltaTime);
         }
         var colliders = Object.FindObjectsOfType<Collider2D>().Where(c => c.enabled).ToArray();
+        var corners = colliders.Select(c => c.Corners()).ToArray();
         var now = new HashSet<(Collider2D, Collider2D)>();
         for (int i = 0; i < colliders.Length; i++)
             for (int j = i + 1; j < colliders.Length; j++)
             {
                 Collider2D a = colliders[i], b = colliders[j];
-                if (a.gameObject == b.gameObject || !Overlap(a.Corners(), b.Corners())) continue;
+                if (a.gameObject == b.gameObject || !Overlap(corners[i], corners[j])) continue;
                 now.Add((a, b));
                 bool first = !touching.Contains((a, b));
                 if (!a.isTrigger && !b.isTrigger)
