@@ -18,7 +18,7 @@ public class PlayerMovement : NetworkBehaviour
     private void FixedUpdate()
     {
         if (isLocalPlayer == true && hasAuthority) {
-            if (Input.GetAxis("Mouse X") + Input.GetAxis("Mouse Y") != 0)
+            if (Input.GetAxis("Mouse X") != 0 || Input.GetAxis("Mouse Y") != 0)
             {
                 Vector3 HeadPos = Input.mousePosition;
                 HeadPos.z = 5.23f; //The distance between the camera and object
@@ -28,7 +28,7 @@ public class PlayerMovement : NetworkBehaviour
                 float angle = Mathf.Atan2(HeadPos.y, HeadPos.x) * Mathf.Rad2Deg;
                 rig.rotation = angle - 90;
             }
-            else if (Mathf.Abs(Input.GetAxis("Horizontal") + Input.GetAxis("Vertical")) != 0)
+            else if (Input.GetAxis("Horizontal") != 0 || Input.GetAxis("Vertical") != 0)
             {
                 Debug.Log("Horizontal:" + Input.GetAxis("Horizontal") + "           Vertical:" + Input.GetAxis("Vertical"));
                 float angle = Mathf.Atan2(Input.GetAxis("Vertical"), Input.GetAxis("Horizontal")) * Mathf.Rad2Deg;

@@ -143,9 +143,10 @@ public class GameTests : IDisposable
     {
         var player = Host("Ada");
         scene.camera.GetComponent<SmoothCamera2D>().enabled = false;
-        Input.axes["Horizontal"] = 1;
+        Input.axes["Horizontal"] = -1;
+        Input.axes["Vertical"] = 1;
         Frames(1);
-        Assert.True(Near(player.transform.up, new Vector3(1, 0)));
+        Assert.True(Near(player.transform.up, new Vector3(-0.7071f, 0.7071f)));
         Input.axes["Horizontal"] = 0;
         Input.mousePosition = scene.camera.WorldToScreenPoint(player.transform.position) - new Vector3(0, 100);
         Frames(1);
