@@ -64,7 +64,7 @@ public class DebugConsole : MonoBehaviour
                 case "heal":
                     try
                     {
-                        dat.Damage(-dat.HP, new Vector2(0, 0), "_________________");
+                        dat.Damage(-dat.MaxHP, new Vector2(0, 0), "_________________");
                         Reply += "Heilen Erfolgreich";
                     }
                     catch
