@@ -4,7 +4,7 @@ public static class ArrayFunc
 {
     public static T[] Add<T>(this T[] target, T item)
     {
-        T[] newArray = new T[(target.Length + 1)];
+        T[] newArray = new T[target.Length + 1];
         target.CopyTo(newArray, 0);
         newArray[target.Length] = item;
         return newArray;
